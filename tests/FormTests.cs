@@ -1,14 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Program;
 using Xunit;
+using Big = System.Numerics.BigInteger;
 
+/// <summary>The jobs, through Form1, ClientApp, the APDU channel stand-in and the card stand-in.</summary>
 public class FormTests
 {
+    // Each operation with the numbers the window opens with; a and b swapped for subtraction.
     [Fact]
-    public void AdditionShowsSum()
+    public void AdditionShowsSumModMAndLogsTheRun()
     {
-        Form1 form = new Form1();
+        Form1 form = Ui.NewForm();
+        Big a = Ui.Input(form, "textBox1"), b = Ui.Input(form, "textBox2"), m = Ui.Input(form, "textBox3");
+
         form.SpustAdd();
-        Assert.Contains("Addition on card", form.Controls["okno"].Text);
+
+        Assert.Equal(new[] { (a + b) % m, (a + b) % m }, Ui.Results(form));
+        Assert.Equal(3, form.i_row);
+        Assert.Equal("Add", Ui.Log(form, "metoda")[2]);
+        Assert.Equal(new[] { Ui.ByteBits(a), Ui.ByteBits(b), Ui.ByteBits(m) }.Select(n => n.ToString()),
+            new[] { Ui.Log(form, "lena")[2], form.lenb[2], form.lenm[2] });
+        Assert.Equal(Ui.Box(form, "cas_lb").Text, form.caspole[2]);
+        Assert.True(int.Parse(form.caspole[2]) >= 0);
+    }
+
+    [Fact]
+    public void SubtractionOfLargerBShowsDifferenceModM()
+    {
+        Form1 defaults = Ui.NewForm();
+        Form1 form = Ui.NewForm(Ui.Box(defaults, "textBox2").Text, Ui.Box(defaults, "textBox1").Text);
+        Big a = Ui.Input(form, "textBox1"), b = Ui.Input(form, "textBox2"), m = Ui.Input(form, "textBox3");
+        Assert.True(a < b);
+
+        form.SpustSubs();
+
+        Big expected = ((a - b) % m + m) % m;
+        Assert.Equal(new[] { expected, expected }, Ui.Results(form));
+    }
+
+    [Fact]
+    public void RsaTunnelShowsProductModM()
+    {
+        AssertProduct(form => form.SpustRSAtunel());
+    }
+
+    [Fact]
+    public void SchoolbookShowsProductModM()
+    {
+        AssertProduct(form => form.SpustSchoolbook());
+    }
+
+    [Fact]
+    public void CombaShowsProductModM()
+    {
+        AssertProduct(form => form.SpustComba());
+    }
+
+    static void AssertProduct(Action<Form1> run)
+    {
+        Form1 form = Ui.NewForm();
+        Big a = Ui.Input(form, "textBox1"), b = Ui.Input(form, "textBox2"), m = Ui.Input(form, "textBox3");
+        run(form);
+        Assert.Equal(new[] { a * b % m, a * b % m }, Ui.Results(form));
+    }
+
+    [Fact]
+    public void ExponentiationShowsPowerModM()
+    {
+        Form1 form = Ui.NewForm();
+        Big a = Ui.Input(form, "textBox1"), b = Ui.Input(form, "textBox2"), m = Ui.Input(form, "textBox3");
+
+        form.SpustEx();
+
+        Assert.Equal(new[] { Big.ModPow(a, b, m), Big.ModPow(a, b, m) }, Ui.Results(form));
+    }
+
+    [Fact]
+    public void InputThatIsNoNumberOrOver128BytesIsRefusedBeforeTheCard()
+    {
+        string over128Bytes = Big.Pow(2, 1024).ToString();
+        string largest = (Big.Pow(2, 1024) - 1).ToString();
+        foreach (string refused in new[] { "12x", "0", over128Bytes })
+        {
+            Form1 form = Ui.NewForm(a: refused);
+            Assert.Equal(1, Ui.ClosingDialogs(form.SpustAdd));
+            Assert.Equal("", Ui.Box(form, "okno").Text);
+            Assert.Equal(2, form.i_row);
+        }
+        Assert.Equal(0, Ui.ClosingDialogs(() => Assert.True(Ui.NewForm().ControlLen(largest))));
+    }
+
+    [Fact]
+    public void ExportToExcelWritesEveryRunOnSheetOneAndInItsBlockOnSheetTwo()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        Directory.CreateDirectory(folder);
+        string before = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = folder;
+        try
+        {
+            Form1 form = Ui.NewForm();
+            form.Show();
+            form.SpustAdd();
+            form.SpustComba();
+            form.SpustEx();
+
+            Ui.ClosingDialogs(((Button)Ui.Box(form, "button2")).PerformClick);
+            form.Close();
+
+            string[] lines = File.ReadAllLines(Path.Combine(folder, "MeasurementMAOLibNETSmartCard.xls"));
+            int sheet2 = Array.IndexOf(lines, "Sheet2");
+            Assert.Equal("Sheet1", lines[0]);
+            string[] runs = lines.Skip(2).Take(sheet2 - 2).ToArray();
+            Assert.Equal(new[] { "Add", "comba", "Ex" }, runs.Select(r => r.Split('\t')[0]));
+            Assert.Equal(string.Join("\t", "Add", Ui.Log(form, "lena")[2], form.lenb[2], form.lenm[2], form.caspole[2]), runs[0]);
+
+            string[] blocks = lines[sheet2 + 1].Split('\t');
+            string[] firstRow = lines[sheet2 + 3].Split('\t');
+            foreach (var block in new[] { Tuple.Create("Addition", 2), Tuple.Create("Comba", 3), Tuple.Create("Exponentiation", 4) })
+            {
+                int column = Array.IndexOf(blocks, block.Item1) + 1;
+                Assert.Equal(form.caspole[block.Item2], firstRow[column + 3]);
+                Assert.Equal(form.lenm[block.Item2], firstRow[column + 2]);
+            }
+            Assert.Equal("Sheet3", lines[sheet2 + 4]);
+        }
+        finally
+        {
+            Environment.CurrentDirectory = before;
+            Directory.Delete(folder, true);
+        }
     }
 }
