@@ -87,4 +87,22 @@ public class ClientAppTests
         Assert.Equal(128, bytes.Length);
         Assert.All(bytes.Skip(3), b => Assert.Equal(0, b));
     }
+
+    [Fact]
+    public void EveryMultiplicationReturnsTheWholeProductOf128ByteOperands()
+    {
+        byte[] a = Card(Enumerable.Repeat((byte)0xFF, 128).ToArray());
+        byte[] b = Card(Enumerable.Range(0, 128).Select(i => (byte)(255 - i)).ToArray());
+        byte[] small = Card(0xAB, 0xCD);    // 126 leading zeros
+        byte[] leadingZero = Card(Enumerable.Repeat((byte)0xFF, 127).ToArray());
+        System.Func<byte[], Big> value = bytes => new Big(bytes.Reverse().Concat(new byte[1]).ToArray());
+
+        foreach (System.Func<byte[], byte[], byte[]> multiply in new System.Func<byte[], byte[], byte[]>[] {
+            ClientApp.ArrMultiSimple, ClientApp.ArrMultiObecne, ClientApp.ArrMultiObecneOpt, ClientApp.ArrMultiObecneOpt2 })
+        {
+            Assert.Equal(value(a) * value(b), value(multiply(a, b)));
+            Assert.Equal(value(small) * value(b), value(multiply(small, b)));
+            Assert.Equal(value(leadingZero) * value(b), value(multiply(leadingZero, b)));
+        }
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -76,6 +77,47 @@ public class FormTests
         form.SpustEx();
 
         Assert.Equal(new[] { Big.ModPow(a, b, m), Big.ModPow(a, b, m) }, Ui.Results(form));
+    }
+
+    public static IEnumerable<object[]> Operands()
+    {
+        Big m = Big.Pow(2, 1024) - 105;
+        yield return new object[] { (m - 1).ToString(), (m - 2).ToString(), m.ToString() };
+        // a < b, where modulus + a passes 1024 bits.
+        yield return new object[] { (m - 2).ToString(), (m - 1).ToString(), m.ToString() };
+        Random random = new Random(1024);
+        foreach (int bits in new[] { 8, 64, 1016, 1024 })
+        {
+            Func<Big> next = () =>
+            {
+                byte[] bytes = new byte[bits / 8 + 1];
+                random.NextBytes(bytes);
+                bytes[bits / 8 - 1] |= 0x80;
+                bytes[bits / 8] = 0;
+                return new Big(bytes);
+            };
+            yield return new object[] { next().ToString(), next().ToString(), (next() | 1).ToString() };
+        }
+    }
+
+    [Theory]
+    [MemberData(nameof(Operands))]
+    public void EveryOperationOnTheCardEqualsItsVerificationAndTheTrueValue(string a, string b, string m)
+    {
+        Form1 form = Ui.NewForm(a, b, m);
+        Big x = Big.Parse(a), y = Big.Parse(b), n = Big.Parse(m);
+        var runs = new[] {
+            Tuple.Create<Action, Big>(form.SpustAdd, (x + y) % n),
+            Tuple.Create<Action, Big>(form.SpustSubs, ((x - y) % n + n) % n),
+            Tuple.Create<Action, Big>(form.SpustRSAtunel, x * y % n),
+            Tuple.Create<Action, Big>(form.SpustSchoolbook, x * y % n),
+            Tuple.Create<Action, Big>(form.SpustComba, x * y % n),
+            Tuple.Create<Action, Big>(form.SpustEx, Big.ModPow(x, y, n)) };
+        foreach (var run in runs)
+        {
+            run.Item1();
+            Assert.Equal(new[] { run.Item2, run.Item2 }, Ui.Results(form));
+        }
     }
 
     [Fact]

@@ -234,13 +234,13 @@ namespace PelneLia.Client
             }
             
             // carryover addition (ripple carry adder)
-            if (carry[1] == 1)  
+            while (carry[1] == 1)  
             {
                 // After the loop the carry out of byte 0 sits in carry[1]. A 1 there means the sum
-                // passed 1024 bits, so a is reduced by modulus and the addition is repeated with b
-                // first.
-                a = ArrSubSimple(a, modulus, modulus);
-                res = ArrAddSimple(b, a, modulus);
+                // passed 1024 bits, so modulus is taken off 2^1024 + res: res - modulus wraps
+                // below zero and uses up the carry when res < modulus, else the carry stays.
+                carry[1] = UrciVetsiInt(res, modulus) ? 1 : 0;
+                res = ArrSubSimple(res, modulus, new byte[RSAsize / 8]);
             }
 
             return res;
@@ -287,13 +287,13 @@ namespace PelneLia.Client
         ***************************************************************************************/
         public static byte[] ArrMultiSimple(byte[] a, byte[] b)
         {
-            byte[] res = new byte[RSAsize / 8];     // 1024/8 == 128, byte array result variable
+            byte[] res = new byte[2 * RSAsize / 8];     // 2 * 1024/8 == 256, byte array result variable
 
-            for (int ix = RSAsize/8; ix >= 0; ix--)       // second input
+            for (int ix = RSAsize/8 - 1; ix >= 0; ix--)       // second input
             {
                 int carry = 0;
 
-                for (int iy = RSAsize / 8; iy >= 0; iy--)   // first input
+                for (int iy = RSAsize / 8 - 1; iy >= 0; iy--)   // first input
                 {
                     int mult = a[ix] * b[iy] + res[ix + iy + 1] + carry;    // partial computation
 
@@ -303,7 +303,7 @@ namespace PelneLia.Client
 
                 if (carry != 0)
                 {
-                    res[ix + (RSAsize/8)] = (byte)carry;
+                    res[ix] = (byte)carry;
                 }
             }
 
@@ -336,7 +336,7 @@ namespace PelneLia.Client
 
                 if (carry != 0)
                 {
-                    res[ix + b.Length] = (byte)carry;
+                    res[ix] = (byte)carry;
                 }
             }
 
@@ -357,11 +357,11 @@ namespace PelneLia.Client
 
             byte[] res = new byte[a.Length + b.Length];
 
-            for (int ix = a.Length-1; ix >= a.Length-i-1; ix--)       // second input
+            for (int ix = a.Length-1; ix >= a.Length-i; ix--)       // second input
             {
                 int carry = 0;
 
-                for (int iy = b.Length-1; iy >= b.Length-j-1; iy--)   // first input
+                for (int iy = b.Length-1; iy >= b.Length-j; iy--)   // first input
                 {
                     int mult = a[ix] * b[iy] + res[ix + iy + 1] + carry;    // partial computation
 
@@ -371,7 +371,7 @@ namespace PelneLia.Client
 
                 if (carry != 0)
                 {
-                    res[ix + j] = (byte)carry;
+                    res[ix] = (byte)carry;
                 }
             }
 
@@ -386,10 +386,7 @@ namespace PelneLia.Client
          **************************************************************************************/
         public static byte[] ArrMultiObecneOpt2(byte[] a, byte[] b)
         {
-            // Same schoolbook loop as ArrMultiObecne; j only fixes where the final carry of each
-            // row is written.
-            int j = b.Length;
-
+            // Same schoolbook loop as ArrMultiObecne.
             byte[] res = new byte[a.Length + b.Length];
 
             for (int ix = a.Length - 1; ix >= 0; ix--)       // second input
@@ -406,7 +403,7 @@ namespace PelneLia.Client
 
                 if (carry != 0)
                 {
-                    res[ix + j] = (byte)carry;
+                    res[ix] = (byte)carry;
                 }
             }
 
@@ -494,6 +491,10 @@ namespace PelneLia.Client
                         carry[(j + 1) % 2] = (modulus[j] + a[j] + carry[j % 2]) > 255 ? 1 : 0;
                         res[j] = (byte)((modulus[j] + a[j] + carry[j % 2]) % 256);
                     }
+
+                    // The carry out of the addition is dropped, not borrowed below: the difference
+                    // fits in 1024 bits, so working modulo 2^1024 gives it exactly.
+                    carry[1] = 0;
 
                     for (int j = (RSAsize / 8) - 1; j >= 0; j--)
                     {
@@ -783,7 +784,7 @@ namespace PelneLia.Client
             
             try
             {
-                dec = getService().CombaOpt(a_I, b_I, len - 1);
+                dec = getService().CombaOpt(a_I, b_I, len);
                 Array.Reverse(modulus_I);
                 // The card result is little-endian; reversing it gives Modulo the same byte order
                 // as modulus_I.
