@@ -125,14 +125,16 @@ public class FormTests
     {
         string over128Bytes = Big.Pow(2, 1024).ToString();
         string largest = (Big.Pow(2, 1024) - 1).ToString();
-        foreach (string refused in new[] { "12x", "0", over128Bytes })
+        string badFormat = "Bad format of numbers in input, please check the numbers.";
+        foreach (var refused in new[] { Tuple.Create("12x", badFormat), Tuple.Create("0", badFormat),
+            Tuple.Create(over128Bytes, "Too long numbers in input, please reduce the bit-lenght under 1024 bits.") })
         {
-            Form1 form = Ui.NewForm(a: refused);
-            Assert.Equal(1, Ui.ClosingDialogs(form.SpustAdd));
+            Form1 form = Ui.NewForm(a: refused.Item1);
+            Assert.Equal(new[] { refused.Item2 }, Ui.ClosingDialogs(form.SpustAdd));
             Assert.Equal("", Ui.Box(form, "okno").Text);
             Assert.Equal(2, form.i_row);
         }
-        Assert.Equal(0, Ui.ClosingDialogs(() => Assert.True(Ui.NewForm().ControlLen(largest))));
+        Assert.Empty(Ui.ClosingDialogs(() => Assert.True(Ui.NewForm().ControlLen(largest))));
     }
 
     [Fact]
@@ -175,5 +177,20 @@ public class FormTests
             Environment.CurrentDirectory = before;
             Directory.Delete(folder, true);
         }
+    }
+
+    [Fact]
+    public void AboutSwShowsTheNameAndTheSponsorshipLines()
+    {
+        Form1 form = Ui.NewForm();
+        form.Show();
+        ToolStripMenuItem menu = (ToolStripMenuItem)((MenuStrip)Ui.Box(form, "menuStrip1")).Items[0];
+
+        string about = Ui.ClosingDialogs(menu.DropDownItems["aboutSWToolStripMenuItem"].PerformClick).Single();
+
+        Assert.Contains("Modular Arithmetic Library for .NET Cards", about);
+        Assert.Contains(Ui.Box(form, "label8").Text, about);
+        Assert.Contains(Ui.Box(form, "label11").Text, about);
+        form.Close();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -52,23 +53,27 @@ static class Ui
         return (value.ToString("X").TrimStart('0').Length + 1) / 2 * 8;
     }
 
-    /// <summary>Runs the action while a timer closes each message box it opens; returns how many.</summary>
-    public static int ClosingDialogs(Action action)
+    /// <summary>
+    /// Runs the action while a timer closes each message box it opens; returns their messages
+    /// (Mono's message box keeps its text in msgbox_text).
+    /// </summary>
+    public static List<string> ClosingDialogs(Action action)
     {
-        int closed = 0;
+        List<string> messages = new List<string>();
         using (Timer timer = new Timer { Interval = 20 })
         {
             timer.Tick += (sender, e) =>
             {
                 foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
                 {
+                    FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                    messages.Add((string)text.GetValue(dialog));
                     dialog.Close();
-                    closed++;
                 }
             };
             timer.Start();
             action();
         }
-        return closed;
+        return messages;
     }
 }

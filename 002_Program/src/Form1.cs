@@ -877,7 +877,7 @@ namespace Program
 
         private void aboutSWToolStripMenuItem_Click(object sender, EventArgs e)
         {
-
+            MessageBox.Show(this.Text + "\r\n\r\n" + label8.Text + "\r\n\r\n" + label11.Text);
         }
 
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)
