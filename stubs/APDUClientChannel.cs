@@ -3,6 +3,7 @@
 // (PelneLia.Server.Service) in this process and returns its result, or its exception.
 using System;
 using System.Reflection;
+using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Messaging;
 using PelneLia.Server;
@@ -12,6 +13,9 @@ namespace SmartCard.Runtime.Remoting.Channels.APDU
     public class APDUClientChannel : IChannelSender
     {
         const string Scheme = "apdu://";
+
+        /// <summary>Whether a card sits in the reader; a test may take it out. Without one every call fails.</summary>
+        public static bool CardInReader = true;
 
         public string ChannelName
         {
@@ -55,6 +59,8 @@ namespace SmartCard.Runtime.Remoting.Channels.APDU
             public IMessage SyncProcessMessage(IMessage msg)
             {
                 IMethodCallMessage call = (IMethodCallMessage)msg;
+                if (!CardInReader)
+                    return new ReturnMessage(new RemotingException("No card in the reader."), call);
                 try
                 {
                     object result = call.MethodBase.Invoke(card, call.Args);

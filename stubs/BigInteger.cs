@@ -67,10 +67,9 @@ public class BigInteger
         return new BigInteger(a.value * b.value);
     }
 
-    /// <summary>The remainder in [0, m), also for a negative dividend.</summary>
+    /// <summary>The remainder, with the dividend's sign as C#'s % gives it.</summary>
     public static BigInteger operator %(BigInteger a, BigInteger m)
     {
-        Numerics.BigInteger r = Numerics.BigInteger.Remainder(a.value, m.value);
-        return new BigInteger(r.Sign < 0 ? r + m.value : r);
+        return new BigInteger(Numerics.BigInteger.Remainder(a.value, m.value));
     }
 }

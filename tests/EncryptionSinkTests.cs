@@ -96,7 +96,7 @@ public class EncryptionSinkTests
             Assert.Equal("abcabc", echo.Twice("abc"));
             Assert.Equal(sent, far.Request);
             Assert.NotEqual(sent, far.Arrived.Take(sent.Length));
-            Assert.Equal(far.Answer, received.Take(far.Answer.Length));
+            Assert.Equal(far.Answer, received);
         }
         finally
         {

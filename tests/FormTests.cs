@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting;
 using System.Windows.Forms;
+using PelneLia.Client;
 using Program;
+using SmartCard.Runtime.Remoting.Channels.APDU;
 using Xunit;
 using Big = System.Numerics.BigInteger;
 
@@ -177,6 +180,31 @@ public class FormTests
             Environment.CurrentDirectory = before;
             Directory.Delete(folder, true);
         }
+    }
+
+    [Fact]
+    public void AnOperationWithoutACardReleasesTheReaderForTheNextOne()
+    {
+        Form1 form = Ui.NewForm();
+        APDUClientChannel.CardInReader = false;
+        try
+        {
+            foreach (Action run in new Action[] { form.SpustAdd, form.SpustSubs, form.SpustRSAtunel, form.SpustSchoolbook, form.SpustComba, form.SpustEx })
+            {
+                run();
+                Assert.StartsWith("Smart card/card reader exception", Ui.Box(form, "okno").Text);
+            }
+            Assert.Throws<RemotingException>(() => new ClientApp().GetRandom());
+        }
+        finally
+        {
+            APDUClientChannel.CardInReader = true;
+        }
+        Assert.Throws<IndexOutOfRangeException>(() => new ClientApp().FastAdd(Big.Pow(2, 1024).ToString(), "1", "7"));
+
+        Assert.StartsWith("Random: ", new ClientApp().GetRandom());
+        form.SpustAdd();
+        Assert.Equal(2, Ui.Results(form).Length);
     }
 
     [Fact]

@@ -61,7 +61,10 @@ namespace PelneLia.Client
         // unregisteration of channel
         private void UkonciSpojeni()
         {
-            ChannelServices.UnregisterChannel(getChannel());
+            // A failed operation calls this again from its catch, after the channel may already
+            // have been released, so only a channel still registered is released.
+            if (ChannelServices.GetChannel(getChannel().ChannelName) == getChannel())
+                ChannelServices.UnregisterChannel(getChannel());
         } 
 
         /*
@@ -69,8 +72,6 @@ namespace PelneLia.Client
          */
         public string FastAdd(string a, string b, string modulus) 
         {
-            Inicializace();
-            
             // from string input to byte-array input and modification by a_length, b_length and m_length bit-size. (It must be reversed because of BigInteger structure)
             byte[] a_I = String2ArrReverse(a);
             // length is the byte count set by String2ArrReverse. The report shows it times 8, so a
@@ -89,6 +90,7 @@ namespace PelneLia.Client
             // method ArrAddSimple called on card, return result of addition and modulo operation a + b mod modulus
             byte[] dec;
             byte[] ver;
+            Inicializace();
             try
             {
                 // The channel is released as soon as the card has answered; the reduction and
@@ -110,6 +112,7 @@ namespace PelneLia.Client
             catch
             {
 
+                UkonciSpojeni();
                 return ("Smart card/card reader exception, please check the connection of smart card and card reader.");
             }
         }
@@ -119,8 +122,6 @@ namespace PelneLia.Client
          */
         public string FastPower(string input, string e, string modulus)
         {
-            Inicializace();
-            
             // from string input to byte-array input and modification by a_length, b_length and m_length bit-size. (It must be reversed because of BigInteger structure)
             byte[] p = String2ArrReverse(e);
             b_length = length;                                              // exponent e bit-size
@@ -138,6 +139,7 @@ namespace PelneLia.Client
             byte[] dec;
             byte[] ver; 
             
+            Inicializace();
             try
             {
                 dec = getService().Power(a, p, n);
@@ -152,6 +154,7 @@ namespace PelneLia.Client
             }
             catch
             {
+                UkonciSpojeni();
                 return ("Smart card/card reader exception, please check the connection of smart card and card reader.");
             }
         }
@@ -165,8 +168,6 @@ namespace PelneLia.Client
          */
         public string FastMulti(string a, string b, string modulus)
         {
-            Inicializace();
-            
             // from string input to byte-array input and modification by a_length, b_length and m_length bit-size. (It must be reversed because of BigInteger structure)
             byte[] a_I = String2ArrReverse(a);
             a_length = length;                                              // a_length of a_I byte array after trimming zerros
@@ -184,6 +185,7 @@ namespace PelneLia.Client
             byte[] dec;
             byte[] ver;          
             
+            Inicializace();
             try
             {
                 // Unlike the other operations, this card result is shown without a local Modulo.
@@ -199,6 +201,7 @@ namespace PelneLia.Client
             }
             catch
             {
+               UkonciSpojeni();
                return ("Smart card/card reader exception, please check the connection of smart card and card reader.");
             }            
 
@@ -415,9 +418,6 @@ namespace PelneLia.Client
          */ 
         public string VypoctiOdcitani(string a, string b, string modulus)
         {
-            // connection to the card
-            Inicializace();
-            
             // from string input to byte-array input and modification by a_length, b_length and m_length bit-size. (It must be reversed because of BigInteger structure)
             byte[] a_I = String2ArrReverse(a);
             a_length = length;                                              // a_length of a_I byte array after trimming zerros
@@ -436,6 +436,8 @@ namespace PelneLia.Client
             byte[] ver;          
             
 
+            // connection to the card
+            Inicializace();
             try
             {
                 dec = getService().ArrSubSimple(a_I, b_I, modulus_I);
@@ -452,6 +454,7 @@ namespace PelneLia.Client
             }
             catch
             {
+               UkonciSpojeni();
                return ("Smart card/card reader exception, please check the connection of smart card and card reader.");
             }            
         }
@@ -565,9 +568,6 @@ namespace PelneLia.Client
          */
         public string VypoctiSoucin(string a, string b, string modulus)
         {
-            // connection to the card
-            Inicializace();
-            
             // from string input to byte-array input and modification by a_length, b_length and m_length bit-size. (It must be reversed because of BigInteger structure)
             byte[] a_I = String2ArrReverse(a);
             a_length = length;                                              // a_length of a_I byte array after trimming zerros
@@ -589,6 +589,8 @@ namespace PelneLia.Client
             byte[] dec;
             byte[] ver;          
             
+            // connection to the card
+            Inicializace();
             try
             {
                 // a_I and b_I were trimmed to their significant bytes plus one zero, which leaves
@@ -607,6 +609,7 @@ namespace PelneLia.Client
             }
             catch
             {
+               UkonciSpojeni();
                return ("Smart card/card reader exception, please check the connection of smart card and card reader.");
             }
         }
@@ -743,9 +746,6 @@ namespace PelneLia.Client
          */
         public string VypoctiSoucinComba(string a, string b, string modulus)
         {
-            // connection to the card
-            Inicializace();
-            
             // from string input to byte-array input and modification by a_length, b_length and m_length bit-size. (It must be reversed because of BigInteger structure)
             byte[] a_I = String2ArrReverse(a);
             a_length = length;                                              // a_length of a_I byte array after trimming zerros
@@ -782,6 +782,8 @@ namespace PelneLia.Client
             byte[] ver;
 
             
+            // connection to the card
+            Inicializace();
             try
             {
                 dec = getService().CombaOpt(a_I, b_I, len);
@@ -807,6 +809,7 @@ namespace PelneLia.Client
             }
             catch
             {
+               UkonciSpojeni();
                return ("Smart card/card reader exception, please check the connection of smart card and card reader.");
             }
         }
@@ -972,7 +975,8 @@ namespace PelneLia.Client
             BigInteger big_b = new BigInteger(b);
             BigInteger big_m = new BigInteger(modulus);
 
-            return ((big_a - big_b) % big_m).getBytes();
+            // % keeps the sign of a - b, so a < b is brought back into [0, modulus).
+            return (((big_a - big_b) % big_m + big_m) % big_m).getBytes();
         }
 
         /*
@@ -1014,10 +1018,17 @@ namespace PelneLia.Client
             // 128 zero bytes, that is 1024 bits, matching RSAsize / 8.
             byte[] zero = new byte[128];
 
-            // This card call has no try/catch, so a card failure propagates to the caller.
-            string tmp = "Random: " + Arr2String(getService().RandomGen(zero));
-            
-            UkonciSpojeni();
+            // This card call has no catch, so a card failure propagates to the caller once the
+            // channel is released.
+            string tmp;
+            try
+            {
+                tmp = "Random: " + Arr2String(getService().RandomGen(zero));
+            }
+            finally
+            {
+                UkonciSpojeni();
+            }
 
             return tmp;
         }

@@ -38,6 +38,8 @@ namespace PelneLia.Client.EncryptionSink
 				inStream.Write(outData, 0, outData.Length);
 				inStream.Position = oldInStreamPos;
 			}
+			encryptor.Dispose();
+			encryptionAlg.Dispose();
 			return inStream;
 		}
 
@@ -66,12 +68,16 @@ namespace PelneLia.Client.EncryptionSink
 	
 				inStream.Position = oldInStreamPos;
 				inStream.Write(outData, 0, outData.Length);
+				// The plain text is shorter than the cipher text; the rest of it is cut off.
+				inStream.SetLength(oldInStreamPos + outData.Length);
 				inStream.Position = oldInStreamPos;
 			} 
 			else 
 			{
 				inStream.Position = 0;
 			}
+			decryptor.Dispose();
+			encryptionAlg.Dispose();
 			
 			return inStream;
 		}
