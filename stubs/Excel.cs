@@ -16,7 +16,21 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Application
     {
-        public readonly Workbooks Workbooks = new Workbooks();
+        // Excel keeps this option between sessions; here it is kept for the process.
+        static int sheetsInNewWorkbook = 3;
+
+        public readonly Workbooks Workbooks;
+
+        public Application()
+        {
+            Workbooks = new Workbooks(this);
+        }
+
+        public int SheetsInNewWorkbook
+        {
+            get { return sheetsInNewWorkbook; }
+            set { sheetsInNewWorkbook = value; }
+        }
 
         public void Quit()
         {
@@ -25,21 +39,51 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Workbooks
     {
+        readonly Application application;
+
+        internal Workbooks(Application application)
+        {
+            this.application = application;
+        }
+
         public Workbook Add(object template)
         {
-            return new Workbook();
+            return new Workbook(application.SheetsInNewWorkbook);
+        }
+    }
+
+    /// <summary>A workbook's sheets, by their 1-based index.</summary>
+    public class Sheets
+    {
+        internal readonly List<Worksheet> List = new List<Worksheet>();
+
+        public object this[object index]
+        {
+            get { return List[System.Convert.ToInt32(index) - 1]; }
+        }
+
+        public int Count
+        {
+            get { return List.Count; }
+        }
+
+        /// <summary>Adds a sheet after the given one; without one, in front.</summary>
+        public object Add(object before, object after, object count, object type)
+        {
+            Worksheet sheet = new Worksheet("Sheet" + (List.Count + 1));
+            List.Insert(after is Worksheet ? List.IndexOf((Worksheet)after) + 1 : 0, sheet);
+            return sheet;
         }
     }
 
     public class Workbook
     {
-        /// <summary>Sheets by their 1-based index; a new workbook has three.</summary>
-        public readonly SortedDictionary<int, Worksheet> Sheets = new SortedDictionary<int, Worksheet>();
+        public readonly Sheets Sheets = new Sheets();
 
-        public Workbook()
+        internal Workbook(int sheetCount)
         {
-            for (int i = 1; i <= 3; i++)
-                Sheets[i] = new Worksheet("Sheet" + i);
+            for (int i = 1; i <= sheetCount; i++)
+                Sheets.List.Add(new Worksheet("Sheet" + i));
         }
 
         public void SaveAs(object filename, object fileFormat, object password, object writeResPassword,
@@ -49,7 +93,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             using (StreamWriter writer = new StreamWriter((string)filename))
             {
-                foreach (Worksheet sheet in Sheets.Values)
+                foreach (Worksheet sheet in Sheets.List)
                     sheet.Write(writer);
             }
         }

@@ -140,8 +140,8 @@ public class FormTests
         Assert.Empty(Ui.ClosingDialogs(() => Assert.True(Ui.NewForm().ControlLen(largest))));
     }
 
-    [Fact]
-    public void ExportToExcelWritesEveryRunOnSheetOneAndInItsBlockOnSheetTwo()
+    /// <summary>Presses Export to Excel and returns the lines of the file written.</summary>
+    static string[] Export(Form1 form)
     {
         string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         Directory.CreateDirectory(folder);
@@ -149,37 +149,70 @@ public class FormTests
         Environment.CurrentDirectory = folder;
         try
         {
-            Form1 form = Ui.NewForm();
-            form.Show();
-            form.SpustAdd();
-            form.SpustComba();
-            form.SpustEx();
-
             Ui.ClosingDialogs(((Button)Ui.Box(form, "button2")).PerformClick);
-            form.Close();
-
-            string[] lines = File.ReadAllLines(Path.Combine(folder, "MeasurementMAOLibNETSmartCard.xls"));
-            int sheet2 = Array.IndexOf(lines, "Sheet2");
-            Assert.Equal("Sheet1", lines[0]);
-            string[] runs = lines.Skip(2).Take(sheet2 - 2).ToArray();
-            Assert.Equal(new[] { "Add", "comba", "Ex" }, runs.Select(r => r.Split('\t')[0]));
-            Assert.Equal(string.Join("\t", "Add", Ui.Log(form, "lena")[2], form.lenb[2], form.lenm[2], form.caspole[2]), runs[0]);
-
-            string[] blocks = lines[sheet2 + 1].Split('\t');
-            string[] firstRow = lines[sheet2 + 3].Split('\t');
-            foreach (var block in new[] { Tuple.Create("Addition", 2), Tuple.Create("Comba", 3), Tuple.Create("Exponentiation", 4) })
-            {
-                int column = Array.IndexOf(blocks, block.Item1) + 1;
-                Assert.Equal(form.caspole[block.Item2], firstRow[column + 3]);
-                Assert.Equal(form.lenm[block.Item2], firstRow[column + 2]);
-            }
-            Assert.Equal("Sheet3", lines[sheet2 + 4]);
+            return File.ReadAllLines(Path.Combine(folder, "MeasurementMAOLibNETSmartCard.xls"));
         }
         finally
         {
             Environment.CurrentDirectory = before;
             Directory.Delete(folder, true);
         }
+    }
+
+    [Fact]
+    public void ExportToExcelWritesEveryRunOnSheetOneAndInItsBlockOnSheetTwo()
+    {
+        Form1 form = Ui.NewForm();
+        form.Show();
+        form.SpustAdd();
+        form.SpustComba();
+        form.SpustEx();
+
+        string[] lines = Export(form);
+        form.Close();
+
+        int sheet2 = Array.IndexOf(lines, "Sheet2");
+        Assert.Equal("Sheet1", lines[0]);
+        string[] runs = lines.Skip(2).Take(sheet2 - 2).ToArray();
+        Assert.Equal(new[] { "Add", "comba", "Ex" }, runs.Select(r => r.Split('\t')[0]));
+        Assert.Equal(string.Join("\t", "Add", Ui.Log(form, "lena")[2], form.lenb[2], form.lenm[2], form.caspole[2]), runs[0]);
+
+        string[] blocks = lines[sheet2 + 1].Split('\t');
+        string[] firstRow = lines[sheet2 + 3].Split('\t');
+        foreach (var block in new[] { Tuple.Create("Addition", 2), Tuple.Create("Comba", 3), Tuple.Create("Exponentiation", 4) })
+        {
+            int column = Array.IndexOf(blocks, block.Item1) + 1;
+            Assert.Equal(form.caspole[block.Item2], firstRow[column + 3]);
+            Assert.Equal(form.lenm[block.Item2], firstRow[column + 2]);
+        }
+        Assert.Equal("Sheet3", lines[sheet2 + 4]);
+    }
+
+    [Fact]
+    public void ExportTakesAFullLogAndLaterRunsAndAddsTheSecondSheetToAOneSheetWorkbook()
+    {
+        Form1 form = Ui.NewForm();
+        form.Show();
+        for (int run = 0; run < 98; run++)
+            form.SpustAdd();
+        Assert.Equal(98, Export(form).Count(line => line.StartsWith("Add\t")));
+
+        form.SpustAdd();
+        Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
+        excel.SheetsInNewWorkbook = 1;
+        string[] lines;
+        try
+        {
+            lines = Export(form);
+        }
+        finally
+        {
+            excel.SheetsInNewWorkbook = 3;
+        }
+        form.Close();
+        Assert.Equal(new[] { "Sheet1", "Sheet2" }, lines.Where(line => line.StartsWith("Sheet")));
+        Assert.Equal(99, lines.Count(line => line.StartsWith("Add\t")));
+        Assert.Equal(form.caspole[100], lines.Last().Split('\t')[28]);
     }
 
     [Fact]

@@ -389,8 +389,8 @@ namespace Program
         /// </summary>
         public int i_row = 2;
         /// <summary>
-        /// Parallel logs indexed by i_row; entry k of each array describes the same run. With 100
-        /// slots, indices 2 to 99 hold at most 98 runs per session.
+        /// Parallel logs indexed by i_row; entry k of each array describes the same run. They start
+        /// with 100 slots and save_data doubles them when full.
         /// </summary>
         private string[] metoda = new string[100];
         private string[] lena = new string[100];
@@ -629,6 +629,14 @@ namespace Program
         public void save_data(string Cas,string Lena,string Lenb,string Lenm,string Metoda)
 
         {
+            if (this.i_row == this.metoda.Length)
+            {
+                Array.Resize(ref this.metoda, 2 * this.i_row);
+                Array.Resize(ref this.lena, 2 * this.i_row);
+                Array.Resize(ref this.lenb, 2 * this.i_row);
+                Array.Resize(ref this.lenm, 2 * this.i_row);
+                Array.Resize(ref this.caspole, 2 * this.i_row);
+            }
      
             this.metoda[this.i_row] = Metoda;
             this.lena[this.i_row] = Lena;
@@ -697,7 +705,9 @@ namespace Program
             oSheet.Cells[1, 4] = "Bit-length mod [bit]";
             oSheet.Cells[1, 5] = "Measured Time [ms]";
 
-            // Needs the new workbook to contain at least two sheets.
+            // Excel may be set to start new workbooks with one sheet; then a second is added.
+            if (oWB.Sheets.Count < 2)
+                oWB.Sheets.Add(oMissing, oSheet, oMissing, oMissing);
             oSheet2 = (Excel.Worksheet)oWB.Sheets[2];
 
             // Sheet 2 is laid out in blocks six columns wide. Titles sit in row 1 at columns 1, 7,
@@ -770,7 +780,7 @@ namespace Program
             oSheet2.Cells[2, 41] = "Measured Time [ms]";
 
             // Starts at 2 so the log index is also the row on sheet 1.
-            for (i = 2; i <= i_row; i++) {
+            for (i = 2; i < i_row; i++) {
                 oSheet.Cells[i, 1] = this.metoda[i];
                 oSheet.Cells[i, 2] = this.lena[i];
                 oSheet.Cells[i, 3] = this.lenb[i];
