@@ -1,7 +1,6 @@
 using System;
 using System.Security.Permissions;
 using System.Collections;
-using System.Security.Cryptography;
 using System.Runtime.Remoting.Channels;
 
 namespace PelneLia.Client.EncryptionSink

@@ -1,6 +1,4 @@
 using System.IO;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Messaging;
 
 namespace PelneLia.Client.EncryptionSink
 {
