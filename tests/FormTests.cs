@@ -149,7 +149,7 @@ public class FormTests
         Environment.CurrentDirectory = folder;
         try
         {
-            Ui.ClosingDialogs(((Button)Ui.Box(form, "button2")).PerformClick);
+            Ui.ClosingDialogs(((Button)Ui.Box(form, "export_btn")).PerformClick);
             return File.ReadAllLines(Path.Combine(folder, "MeasurementMAOLibNETSmartCard.xls"));
         }
         finally

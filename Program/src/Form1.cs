@@ -16,15 +16,15 @@ namespace Program
     /// </summary>
     public class Form1 : Form
     {
-        private Button button1;
+        private Button rsa_btn;
         private TextBox okno;
         private TextBox textBox1;
         private TextBox textBox2;
         private TextBox textBox3;
         private Button Secti_btn;
         private Button Nasob_btn;
-        private Button button3;
-        private Button button2;
+        private Button comba_btn;
+        private Button export_btn;
         private Label label2;
         private Label label3;
         private Label label4;     
@@ -67,7 +67,7 @@ namespace Program
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
-            this.button1 = new System.Windows.Forms.Button();
+            this.rsa_btn = new System.Windows.Forms.Button();
 
             this.okno = new System.Windows.Forms.TextBox();
             this.textBox1 = new System.Windows.Forms.TextBox();
@@ -75,8 +75,8 @@ namespace Program
             this.textBox3 = new System.Windows.Forms.TextBox();
             this.Secti_btn = new System.Windows.Forms.Button();
             this.Nasob_btn = new System.Windows.Forms.Button();
-            this.button3 = new System.Windows.Forms.Button();
-            this.button2 = new System.Windows.Forms.Button();
+            this.comba_btn = new System.Windows.Forms.Button();
+            this.export_btn = new System.Windows.Forms.Button();
             this.label2 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
             this.label4 = new System.Windows.Forms.Label();
@@ -99,15 +99,15 @@ namespace Program
             this.menuStrip1.SuspendLayout();
             this.SuspendLayout();
             //
-            // button1
+            // rsa_btn
             //	     
-            this.button1.Location = new System.Drawing.Point(276, 374);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(91, 38);
-            this.button1.TabIndex = 0;
-            this.button1.Text = "Multiplication (RSA tunnel)";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.rsa_btn.Location = new System.Drawing.Point(276, 374);
+            this.rsa_btn.Name = "rsa_btn";
+            this.rsa_btn.Size = new System.Drawing.Size(91, 38);
+            this.rsa_btn.TabIndex = 0;
+            this.rsa_btn.Text = "Multiplication (RSA tunnel)";
+            this.rsa_btn.UseVisualStyleBackColor = true;
+            this.rsa_btn.Click += new System.EventHandler(this.rsa_btn_Click);
             //
             // okno
             //
@@ -153,7 +153,7 @@ namespace Program
             this.Secti_btn.TabIndex = 9;
             this.Secti_btn.Text = "Addition";
             this.Secti_btn.UseVisualStyleBackColor = true;
-            this.Secti_btn.Click += new System.EventHandler(this.button2_Click);
+            this.Secti_btn.Click += new System.EventHandler(this.Secti_btn_Click);
             //
             // Nasob_btn
             //
@@ -165,25 +165,25 @@ namespace Program
             this.Nasob_btn.UseVisualStyleBackColor = true;
             this.Nasob_btn.Click += new System.EventHandler(this.Nasob_btn_Click);
             //
-            // button3
+            // comba_btn
             //
-            this.button3.Location = new System.Drawing.Point(469, 376);
-            this.button3.Name = "button3";
-            this.button3.Size = new System.Drawing.Size(89, 39);
-            this.button3.TabIndex = 11;
-            this.button3.Text = "Multiplication (Comba)";
-            this.button3.UseVisualStyleBackColor = true;
-            this.button3.Click += new System.EventHandler(this.button3_Click);
+            this.comba_btn.Location = new System.Drawing.Point(469, 376);
+            this.comba_btn.Name = "comba_btn";
+            this.comba_btn.Size = new System.Drawing.Size(89, 39);
+            this.comba_btn.TabIndex = 11;
+            this.comba_btn.Text = "Multiplication (Comba)";
+            this.comba_btn.UseVisualStyleBackColor = true;
+            this.comba_btn.Click += new System.EventHandler(this.comba_btn_Click);
             //
-            // button2
+            // export_btn
             //
-            this.button2.Location = new System.Drawing.Point(703, 376);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(77, 39);
-            this.button2.TabIndex = 12;
-            this.button2.Text = "Export to Excel";
-            this.button2.UseVisualStyleBackColor = true;
-            this.button2.Click += new System.EventHandler(this.button2_Click_1);
+            this.export_btn.Location = new System.Drawing.Point(703, 376);
+            this.export_btn.Name = "export_btn";
+            this.export_btn.Size = new System.Drawing.Size(77, 39);
+            this.export_btn.TabIndex = 12;
+            this.export_btn.Text = "Export to Excel";
+            this.export_btn.UseVisualStyleBackColor = true;
+            this.export_btn.Click += new System.EventHandler(this.export_btn_Click);
             //
             // label2
             //
@@ -362,15 +362,15 @@ namespace Program
             this.Controls.Add(this.label4);
             this.Controls.Add(this.label3);
             this.Controls.Add(this.label2);
-            this.Controls.Add(this.button2);
-            this.Controls.Add(this.button3);
+            this.Controls.Add(this.export_btn);
+            this.Controls.Add(this.comba_btn);
             this.Controls.Add(this.Nasob_btn);
             this.Controls.Add(this.Secti_btn);
             this.Controls.Add(this.textBox3);
             this.Controls.Add(this.textBox2);
             this.Controls.Add(this.textBox1);
             this.Controls.Add(this.okno);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.rsa_btn);
             this.Controls.Add(this.menuStrip1);
             this.MainMenuStrip = this.menuStrip1;
             this.MaximizeBox = false;
@@ -406,7 +406,7 @@ namespace Program
             this.InitializeComponent();
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void rsa_btn_Click(object sender, EventArgs e)
         {
             this.SpustRSAtunel();
         }
@@ -452,11 +452,7 @@ namespace Program
             String M = textBox3.Text;
         }
         
-        /// <summary>
-        /// Wired to Secti_btn (Addition) in InitializeComponent. The export button uses
-        /// button2_Click_1.
-        /// </summary>
-        private void button2_Click(object sender, EventArgs e)
+        private void Secti_btn_Click(object sender, EventArgs e)
         {
             this.SpustAdd();
         }
@@ -514,7 +510,7 @@ namespace Program
             }
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void comba_btn_Click(object sender, EventArgs e)
         {
             this.SpustComba();
         }
@@ -671,7 +667,7 @@ namespace Program
         /// <summary>
         /// An i_row above its starting value of 2 means at least one run has been logged.
         /// </summary>
-        private void button2_Click_1(object sender, EventArgs e)
+        private void export_btn_Click(object sender, EventArgs e)
         {
             if (i_row > 2)
                 this.ExportToExcel();
