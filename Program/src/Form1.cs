@@ -421,12 +421,9 @@ namespace Program
             // box per click.
             bool ret = ControlLen(A) && ControlLen(B) && ControlLen(M);
             if (ret) {
-                long T;
                 // The start time is taken before ClientApp is constructed, so the reported figure
                 // covers construction and the whole call, not only the arithmetic on the card.
-                DateTime pred = DateTime.Now;
-                
-                T = pred.Ticks;
+                long T = DateTime.Now.Ticks;
                 ClientApp app = new ClientApp();
 
                 okno.Text = app.FastMulti(A, B, M);
@@ -466,9 +463,7 @@ namespace Program
             bool ret = ControlLen(A) && ControlLen(B) && ControlLen(M);
             if (ret)
             {
-                long T;
-                DateTime pred = DateTime.Now;
-                T = pred.Ticks;
+                long T = DateTime.Now.Ticks;
                 ClientApp app = new ClientApp();
                 okno.Text = app.FastAdd(A, B, M);
                 T = (DateTime.Now.Ticks - T) / 10000;
@@ -495,9 +490,7 @@ namespace Program
 
             bool ret = ControlLen(A) && ControlLen(B) && ControlLen(M);
             if (ret) {
-                long T;
-                DateTime pred = DateTime.Now;
-                T = pred.Ticks;
+                long T = DateTime.Now.Ticks;
                 ClientApp app = new ClientApp();
                 okno.Text = app.VypoctiSoucin(A, B, M);
                 T = (DateTime.Now.Ticks - T) / 10000;
@@ -523,9 +516,7 @@ namespace Program
 
             bool ret = ControlLen(A) && ControlLen(B) && ControlLen(M);
             if (ret) {
-                long T;
-                DateTime pred = DateTime.Now;
-                T = pred.Ticks;
+                long T = DateTime.Now.Ticks;
                 ClientApp app = new ClientApp();
                 okno.Text = app.VypoctiSoucinComba(A, B, M);
                 T = (DateTime.Now.Ticks - T) / 10000;
@@ -551,9 +542,7 @@ namespace Program
 
             bool ret = ControlLen(A) && ControlLen(B) && ControlLen(M);
             if (ret) {
-                long T;
-                DateTime pred = DateTime.Now;
-                T = pred.Ticks;
+                long T = DateTime.Now.Ticks;
                 ClientApp app = new ClientApp();
                 okno.Text = app.VypoctiOdcitani(A, B, M);
                 T = (DateTime.Now.Ticks - T) / 10000;
@@ -579,9 +568,7 @@ namespace Program
 
             bool ret = ControlLen(A) && ControlLen(B) && ControlLen(M);
             if (ret) {
-                long T;
-                DateTime pred = DateTime.Now;
-                T = pred.Ticks;
+                long T = DateTime.Now.Ticks;
                 ClientApp app = new ClientApp();
                 okno.Text = app.FastPower(A, B, M);
                 T = (DateTime.Now.Ticks - T) / 10000;
@@ -692,7 +679,7 @@ namespace Program
             excelApp = new Excel.Application();
 
             //Get a new workbook.
-            oWB = (Excel.Workbook)(excelApp.Workbooks.Add(oMissing));
+            oWB = excelApp.Workbooks.Add(oMissing);
 
             oSheet = (Excel.Worksheet)oWB.Sheets[1];
             oSheet.Cells[1, 1] = "Method";
@@ -845,22 +832,22 @@ namespace Program
             Microsoft.Office.Interop.Excel.ChartObjects xlCharts = (Microsoft.Office.Interop.Excel.ChartObjects)oSheet.ChartObjects(Type.Missing);
             // Arguments are left, top, width and height in points. The second chart uses top 300
             // so that it sits below this one.
-            Microsoft.Office.Interop.Excel.ChartObject myChart = (Microsoft.Office.Interop.Excel.ChartObject)xlCharts.Add(270, 10, 300, 250);
+            Microsoft.Office.Interop.Excel.ChartObject myChart = xlCharts.Add(270, 10, 300, 250);
             Microsoft.Office.Interop.Excel.Chart chartPage = myChart.Chart;
 
             // The fixed range covers the header row and the first 19 runs only, so later rows are
             // not charted.
-            oRng2 = (Microsoft.Office.Interop.Excel.Range)oSheet.get_Range("A1","d20");
+            oRng2 = oSheet.get_Range("A1","d20");
 
             chartPage.SetSourceData(oRng2, oMissing);
             chartPage.ChartType = Microsoft.Office.Interop.Excel.XlChartType.xlXYScatterLinesNoMarkers;
 
             Microsoft.Office.Interop.Excel.ChartObjects xlCharts2 = (Microsoft.Office.Interop.Excel.ChartObjects)oSheet.ChartObjects(Type.Missing);
-            Microsoft.Office.Interop.Excel.ChartObject myChart2 = (Microsoft.Office.Interop.Excel.ChartObject)xlCharts2.Add(270, 300, 300, 250);
+            Microsoft.Office.Interop.Excel.ChartObject myChart2 = xlCharts2.Add(270, 300, 300, 250);
             Microsoft.Office.Interop.Excel.Chart chartPage2 = myChart2.Chart;
 
             // Columns D and E: modulus bit length against measured time.
-            oRng2 = (Microsoft.Office.Interop.Excel.Range)oSheet.get_Range("d1", "e20");
+            oRng2 = oSheet.get_Range("d1", "e20");
 
             chartPage2.SetSourceData(oRng2, oMissing);
             chartPage2.ChartType = Microsoft.Office.Interop.Excel.XlChartType.xlYStick;
