@@ -629,7 +629,6 @@ namespace PelneLia.Client
                 red_a = RedukceByteArr(a);
             else
             {
-                red_a = new byte[a.Length];
                 red_a = a;
             }
 
@@ -638,7 +637,6 @@ namespace PelneLia.Client
                 red_b = RedukceByteArr(b);
             else
             {
-                red_b = new byte[b.Length];
                 red_b = b;
             }
 
@@ -689,9 +687,9 @@ namespace PelneLia.Client
              {
                  for(int k = 0; k < a.Length-1;k++)
                  {
-                    // Since a[0] is zero here, this stops at the first nonzero byte after index 0.
-                    // offset counts the leading zeros, capped at a.Length - 1.
-                    if ((k != 0 || a[0] != 0x00) && (a[0] != 0x00 || a[k] != 0x00))
+                    // Stops at the first nonzero byte; offset counts the leading zeros, capped at
+                    // a.Length - 1.
+                    if (a[k] != 0x00)
                         break;
                     offset = offset + 1;
                  
@@ -704,7 +702,7 @@ namespace PelneLia.Client
                  for (int i = ret.Length-1; i >= 0; i--)
                      ret[i] = a[i + posun];
              }
-             else{ret = new byte[a.Length]; ret = a;};
+             else ret = a;
 
              // When a[0] is nonzero, ret is a itself, so changing the result also changes a.
              return ret;
@@ -820,7 +818,6 @@ namespace PelneLia.Client
         /// </summary>
         public static byte[] CombaOpt(byte[] a, byte[] b, int size)
         {
-            int rot, res;
             byte[] result = new byte[size + size];
             // piece can reach size * 255 * 255 plus a carry, which is 8,323,200 for 128 bytes and
             // stays well inside int.
@@ -836,8 +833,7 @@ namespace PelneLia.Client
                 result[i] = (byte)(piece & 255);
                 // Example with size 1, a = {3}, b = {200}: column 0 gives piece 600, stores 88 and
                 // carries 2 into column 1.
-                rot = piece >> 8;
-                piece = rot; 
+                piece >>= 8;
             }
             // druha cast
             for (int i = size; i < size+size; i++)
@@ -848,8 +844,7 @@ namespace PelneLia.Client
                     piece = a[j] * b[i - j] + piece;
 
                 result[i] = (byte)(piece & 255);
-                rot = piece >> 8;
-                piece = rot; 
+                piece >>= 8;
             }
 
             return result;
@@ -872,14 +867,14 @@ namespace PelneLia.Client
             
             // Unlike String2ArrReverse, the bytes stay in getBytes order at the front, followed by
             // zeros.
-            BigInteger test = new BigInteger(input, 10);                    // input, decimal and base 10
+            BigInteger big = new BigInteger(input, 10);                    // input, decimal and base 10
 
             // global var of the length
-            length = test.getBytes().Length;                                // using legth to the main, easier than length() operation on array                        
+            length = big.getBytes().Length;                                // using legth to the main, easier than length() operation on array                        
 
             // for length                
             for (int i = 0; i < length; i++)
-                to_out[i] = test.getBytes()[i];
+                to_out[i] = big.getBytes()[i];
             // rest in to_out filled by 0x00 bytes
             for (int i = length; i < (RSAsize / 8); i++)
                 to_out[i] = 0x00;
@@ -1015,8 +1010,7 @@ namespace PelneLia.Client
         {
             Inicializace();
 
-            // 128 zero bytes, that is 1024 bits, matching RSAsize / 8.
-            byte[] zero = new byte[128];
+            byte[] zero = new byte[RSAsize / 8];
 
             // This card call has no catch, so a card failure propagates to the caller once the
             // channel is released.
